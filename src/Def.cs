@@ -28,3 +28,10 @@ internal class Def
 
     public Action<Transform> Build;
 }
+
+// What a valuable does to the screen of the player holding it; None for a def that leaves it unset.
+public enum Blind
+{
+    None,
+    White,
+}

@@ -15,26 +15,26 @@ namespace MindustryValuables
         public static List<Def> All() => new List<Def>
         {
             // tiny
-            new Def { Id = "copper_ingot", Name = "Copper Ingot", Size = "tiny", Value = 0.8f, Mass = 1.4f, Longest = 0.26f, Fragility = 0.5f, Hit = Hit.Clang, Build = CopperIngot },
-            new Def { Id = "silicon_chip", Name = "Silicon Chip", Size = "tiny", Value = 1.3f, Mass = 0.8f, Fragility = 1.3f, Longest = 0.26f, Hit = Hit.Plink, Build = SiliconChip },
+            new Def { Id = "copper_ingot", Name = "Copper Ingot", Size = "tiny", Value = 0.8f, Mass = 1.4f, Longest = 0.26f, Fragility = 0.5f, Hit = Hit.Clank, Build = CopperIngot },
+            new Def { Id = "silicon_chip", Name = "Silicon Chip", Size = "tiny", Value = 1.3f, Mass = 0.8f, Fragility = 1.3f, Longest = 0.26f, Hit = Hit.StoneTink, Build = SiliconChip },
             // small
-            new Def { Id = "titanium_shard", Name = "Titanium Shard", Size = "small", Value = 1.5f, Mass = 1.2f, Fragility = 0.8f, Hit = Hit.Clang, Build = TitaniumShard },
-            new Def { Id = "thorium_cell", Name = "Thorium Cell", Size = "small", Value = 2.4f, Mass = 1.5f, Fragility = 1.1f, Hit = Hit.Thud, Loop = Loop.Hum, LoopVolume = 0.35f, Build = ThoriumCell },
-            new Def { Id = "twin_turret", Name = "Twin Turret", Size = "small", Value = 1.3f, Mass = 1.3f, Fragility = 0.9f, Hit = Hit.Clang, Build = TwinTurret },
-            new Def { Id = "scout_drone", Name = "Scout Drone", Size = "small", Value = 1.5f, Mass = 0.6f, Fragility = 1.4f, Hit = Hit.Plink, Loop = Loop.Whirr, LoopVolume = 0.35f, Build = ScoutDrone },
-            new Def { Id = "crawler_bot", Name = "Crawler Bot", Size = "small", Value = 1f, Mass = 0.8f, Fragility = 1.2f, Hit = Hit.Thud, Build = CrawlerBot },
+            new Def { Id = "titanium_shard", Name = "Titanium Shard", Size = "small", Value = 1.5f, Mass = 1.2f, Fragility = 0.8f, Hit = Hit.Clank, Build = TitaniumShard },
+            new Def { Id = "thorium_cell", Name = "Thorium Cell", Size = "small", Value = 2.4f, Mass = 1.5f, Fragility = 1.1f, Hit = Hit.ThudHard, Loop = Loop.BlockAmbienceHum, LoopVolume = 0.35f, Build = ThoriumCell },
+            new Def { Id = "twin_turret", Name = "Twin Turret", Size = "small", Value = 1.3f, Mass = 1.3f, Fragility = 0.9f, Hit = Hit.Clank, Build = TwinTurret },
+            new Def { Id = "scout_drone", Name = "Scout Drone", Size = "small", Value = 1.5f, Mass = 0.6f, Fragility = 1.4f, Hit = Hit.StoneTink, Loop = Loop.BlockAmbienceWhirr, LoopVolume = 0.35f, Build = ScoutDrone },
+            new Def { Id = "crawler_bot", Name = "Crawler Bot", Size = "small", Value = 1f, Mass = 0.8f, Fragility = 1.2f, Hit = Hit.ThudHard, Build = CrawlerBot },
             // medium
-            new Def { Id = "walker_mech", Name = "Walker Mech", Size = "medium", Value = 1.7f, Mass = 1.3f, Fragility = 1.0f, Hit = Hit.Clang, Loop = Loop.Servo, LoopVolume = 0.5f, Build = WalkerMech },
-            new Def { Id = "mining_drill", Name = "Mining Drill", Size = "medium", Value = 1.4f, Mass = 1.5f, Fragility = 0.8f, Hit = Hit.Clang, Loop = Loop.Drill, LoopVolume = 0.45f, Build = MiningDrill },
-            new Def { Id = "overdrive_lamp", Name = "Overdrive Lamp", Size = "medium", Value = 1.8f, Mass = 0.8f, Fragility = 1.4f, Hit = Hit.Plink, Loop = Loop.Hum, LoopVolume = 0.3f, Blind = Blind.White, Build = OverdriveLamp },
+            new Def { Id = "walker_mech", Name = "Walker Mech", Size = "medium", Value = 1.7f, Mass = 1.3f, Fragility = 1.0f, Hit = Hit.Clank, Loop = Loop.MechAmbience, LoopVolume = 0.5f, Build = WalkerMech },
+            new Def { Id = "mining_drill", Name = "Mining Drill", Size = "medium", Value = 1.4f, Mass = 1.5f, Fragility = 0.8f, Hit = Hit.Clank, Loop = Loop.DrillActive, LoopVolume = 0.45f, Build = MiningDrill },
+            new Def { Id = "overdrive_lamp", Name = "Overdrive Lamp", Size = "medium", Value = 1.8f, Mass = 0.8f, Fragility = 1.4f, Hit = Hit.StoneTink, Loop = Loop.BlockAmbienceHum, LoopVolume = 0.3f, Blind = Blind.White, Build = OverdriveLamp },
             // tall
-            new Def { Id = "beam_tower", Name = "Beam Tower", Size = "tall", Value = 2f, Mass = 1.2f, Fragility = 1.2f, Hit = Hit.Clang, Loop = Loop.Beam, LoopVolume = 0.4f, Build = BeamTower },
+            new Def { Id = "beam_tower", Name = "Beam Tower", Size = "tall", Value = 2f, Mass = 1.2f, Fragility = 1.2f, Hit = Hit.Clank, Loop = Loop.LaserBeam, LoopVolume = 0.4f, Build = BeamTower },
             // wide
-            new Def { Id = "solar_array", Name = "Solar Array", Size = "wide", Value = 1.2f, Mass = 0.9f, Fragility = 1.5f, Hit = Hit.Plink, AllowTilt = true, Build = SolarArray },
-            new Def { Id = "conveyor_segment", Name = "Conveyor Segment", Size = "wide", Value = 1f, Mass = 1.2f, Fragility = 0.7f, Hit = Hit.Clang, Loop = Loop.Belt, LoopVolume = 0.4f, Build = ConveyorSegment },
+            new Def { Id = "solar_array", Name = "Solar Array", Size = "wide", Value = 1.2f, Mass = 0.9f, Fragility = 1.5f, Hit = Hit.StoneTink, AllowTilt = true, Build = SolarArray },
+            new Def { Id = "conveyor_segment", Name = "Conveyor Segment", Size = "wide", Value = 1f, Mass = 1.2f, Fragility = 0.7f, Hit = Hit.Clank, Loop = Loop.BeltRumble, LoopVolume = 0.4f, Build = ConveyorSegment },
             // big
-            new Def { Id = "storage_vault", Name = "Storage Vault", Size = "big", Value = 1.8f, Mass = 1.6f, Fragility = 0.6f, Hit = Hit.Thud, Build = StorageVault },
-            new Def { Id = "reactor_core", Name = "Reactor Core", Size = "big", Value = 3f, Mass = 1.5f, Fragility = 1.0f, Hit = Hit.Thud, Loop = Loop.Hum, LoopVolume = 0.55f, Build = ReactorCore },
+            new Def { Id = "storage_vault", Name = "Storage Vault", Size = "big", Value = 1.8f, Mass = 1.6f, Fragility = 0.6f, Hit = Hit.ThudHard, Build = StorageVault },
+            new Def { Id = "reactor_core", Name = "Reactor Core", Size = "big", Value = 3f, Mass = 1.5f, Fragility = 1.0f, Hit = Hit.ThudHard, Loop = Loop.BlockAmbienceHum, LoopVolume = 0.55f, Build = ReactorCore },
         };
 
         // ---------- palette ----------

@@ -109,7 +109,7 @@ internal static class MeshKit
         return Lathe(key, r, y, seg, 0f, Vector3.one);
     }
 
-    public static Transform Group(Transform parent, string name, Vector3 pos, Vector3 euler)
+    public static Transform Group(Transform parent, string name, Vector3 pos, Vector3 euler = default)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
