@@ -64,6 +64,15 @@ public class RegistrationTests
     }
 
     [Fact]
+    public void ADefWithoutAModelOrMeshesBuildsNothing()
+    {
+        _ = Run.Prefabs;
+        Assert.Null(ValuableFactory.Build(new Def { Id = "none", Name = "None" }, Run.Samples["small"], Plugin.Log));
+        Assert.Null(ValuableFactory.Build(new Def { Id = "empty", Name = "Empty", Build = t => MeshKit.Group(t, "Bare", Vector3.zero) }, Run.Samples["small"], Plugin.Log));
+        Assert.DoesNotContain(Resources.FindObjectsOfTypeAll<GameObject>(), g => g.name == "Empty");
+    }
+
+    [Fact]
     public void EachValuableCarriesTheEffectsItsDefNames()
     {
         foreach (var d in Models.All())
