@@ -28,8 +28,7 @@ public static class World
     public static Camera Game()
     {
         foreach (var n in new[] { "Master", "Music", "Sound Effects" }) new AudioMixerGroup { name = n };
-        var cam = new GameObject("Player Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        return cam;
+        return new GameObject("Player Camera") { tag = "MainCamera" }.AddComponent<Camera>();
     }
 
     // A run whose one level holds a sample of each size given; samples are assets, out of the scene.
