@@ -225,10 +225,10 @@ namespace MindustryValuables
             Cy(t, "Ring", 0.12f, 0.04f, new Vector3(0, 0.19f, 0), Dark, 10);
             for (int i = 0; i < 4; i++)
             {
-                // Here a stays in degrees and is converted where it is used. A radius of 0.18 at
-                // 45 degree corners gives x and z of about ±0.127.
+                // Here a stays in degrees and is converted where it is used. A radius of 0.25 at
+                // 45 degree corners gives x and z of about ±0.177: on the base, outside the housing.
                 float a = i * 90f + 45f;
-                Bx(t, "Bolt" + i, 0.04f, 0.04f, 0.04f, new Vector3(Mathf.Cos(a * Mathf.Deg2Rad) * 0.18f, -0.03f, Mathf.Sin(a * Mathf.Deg2Rad) * 0.18f), Yellow);
+                Bx(t, "Bolt" + i, 0.04f, 0.04f, 0.04f, new Vector3(Mathf.Cos(a * Mathf.Deg2Rad) * 0.25f, -0.03f, Mathf.Sin(a * Mathf.Deg2Rad) * 0.25f), Yellow);
             }
             var rotor = MeshKit.Group(t, "Rotor", new Vector3(0, 0.22f, 0));
             Cy(rotor, "Hub", 0.04f, 0.06f, Vector3.zero, Copper, 8);

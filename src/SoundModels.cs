@@ -171,8 +171,9 @@ internal static class MeshKit
         {
             var m = new Material(BaseMaterial);
             // A copy without a colour property cannot be tinted, so the shader search is used
-            // instead.
+            // instead, and the copy is destroyed.
             if (m.HasProperty("_Color") || m.HasProperty("_BaseColor")) return m;
+            Object.Destroy(m);
         }
         // For proper rendering pipeline take Built-in Standard first
         var shader = Shader.Find("Standard")
