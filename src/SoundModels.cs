@@ -478,19 +478,19 @@ internal class LampBurst : MonoBehaviour
         if (angle > coneDegrees) return;
         if (requireLineOfSight && IsBlocked(cam.transform.position, toLamp / dist, dist)) return;
 
-        float fOlane = 1f - angle / coneDegrees;       // nearer the centre of view is stronger
+        float fCentre = 1f - angle / coneDegrees;       // nearer the centre of view is stronger
         // Within 30% of maxDistance this stays 1, e.g. 9 m of 45 gives 1.1, clamped to 1. At 45 m
         // it is 0.3.
         float fClose = Mathf.Clamp01(1.3f - dist / maxDistance); // closer is stronger
         // Dead centre and close gives 1. At the cone edge and full distance it is 0.6 * 0.65 =
         // 0.39.
-        float strength = Mathf.Clamp01((0.6f + 0.4f * fOlane) * (0.5f + 0.5f * fClose));
+        float strength = Mathf.Clamp01((0.6f + 0.4f * fCentre) * (0.5f + 0.5f * fClose));
 
         // screen is white shortly with slow fading
-        float hold = Mathf.Lerp(0.8f, 3.5f, fOlane) * Mathf.Lerp(0.6f, 1f, fClose);
+        float hold = Mathf.Lerp(0.8f, 3.5f, fCentre) * Mathf.Lerp(0.6f, 1f, fClose);
         // Centred and close holds 3.5 s then fades over 6 s. At the cone edge it holds 0.8 s and
         // fades over 2 s, and distance shortens the hold further.
-        float fade = Mathf.Lerp(2f, 6f, fOlane);
+        float fade = Mathf.Lerp(2f, 6f, fCentre);
         BlindOverlay.Flash(new Color(1f, 0.97f, 0.85f), strength, hold, fade);
     }
 
