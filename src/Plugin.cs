@@ -23,7 +23,7 @@ namespace MindustryValuables
         internal static ManualLogSource Log;
         internal static ConfigEntry<float> ValueMultiplier;
         internal static ConfigEntry<float> SoundVolume;
-        internal static ConfigEntry<float> Fragility;
+        internal static ConfigEntry<float> FragilityMultiplier;
 
         private readonly Dictionary<string, ConfigEntry<bool>> enabledMap = new Dictionary<string, ConfigEntry<bool>>();
 
@@ -54,7 +54,7 @@ namespace MindustryValuables
                 "Общий множитель цены всех ценностей мода (1 = как рассчитано, 2 = в два раза дороже).");
             SoundVolume = Config.Bind("General", "SoundVolume", 1.0f,
                 new ConfigDescription("Громкость звуков мода (в руках и при ударе).", new AcceptableValueRange<float>(0f, 2f)));
-            Fragility = Config.Bind("General", "FragilityMultiplier", 1.6f,
+            FragilityMultiplier = Config.Bind("General", "FragilityMultiplier", 1.6f,
                 new ConfigDescription(
                     "Насколько легко ценности ломаются при ударах " +
                     "(1 = как раньше, 2 = в два раза хрупче). Применяется при запуске игры.",

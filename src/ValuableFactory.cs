@@ -69,7 +69,7 @@ internal static class ValuableFactory
         var vo = go.GetComponent<ValuableObject>();
         vo.valueMin *= d.Value * Plugin.ValueMultiplier.Value;
         vo.valueMax *= d.Value * Plugin.ValueMultiplier.Value;
-        vo.fragility *= d.Fragility * Plugin.Fragility.Value;
+        vo.fragility *= d.Fragility * Plugin.FragilityMultiplier.Value;
         vo.durability *= d.Durability;
         go.GetComponent<Rigidbody>().mass *= d.Mass;
 

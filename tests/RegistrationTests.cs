@@ -21,7 +21,7 @@ public class RegistrationTests
         var vo = Run.Prefab("reactor_core").GetComponent<ValuableObject>();
         Assert.Equal(7500f * Plugin.ValueMultiplier.Value, vo.valueMin, 3);
         Assert.Equal(15000f * Plugin.ValueMultiplier.Value, vo.valueMax, 3);
-        Assert.Equal(50f * Plugin.Fragility.Value, vo.fragility, 3);
+        Assert.Equal(50f * Plugin.FragilityMultiplier.Value, vo.fragility, 3);
         Assert.Equal(100f, vo.durability, 3);
         Assert.Equal(4.5f, Run.Prefab("reactor_core").GetComponent<Rigidbody>().mass, 3);
 
