@@ -118,7 +118,7 @@ namespace MindustryValuables
                 yield break;
             }
 
-            Log.LogInfo("Образцы найдены: " + string.Join(", ", new List<string>(sources.Keys)));
+            Log.LogInfo("Образцы найдены: " + string.Join(", ", sources.Keys));
 
             int ok = 0;
             foreach (var d in defs)
